@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -28,7 +29,7 @@ namespace SinglePlayerOnline
 
         private static string _version = "1.0.5";
 
-        private const string Ip = "203.0.113.10";
+        private static readonly string Ip = Environment.GetEnvironmentVariable("SINGLEPLAYERONLINE_IP") ?? "203.0.113.10";
 
         private const int Port = 9924;
         /// <summary>
@@ -123,6 +124,10 @@ namespace SinglePlayerOnline
 
                     var receivedBytes = NetworkStream.Read(byteArray, 0, byteArray.Length);
 
+                    // A read of 0 bytes means the server closed the connection, which ends the loop
+                    // as a failed read does.
+                    if (receivedBytes == 0) throw new EndOfStreamException();
+
                     var decodedMessage = Encoding.UTF8.GetString(byteArray, 0, receivedBytes);
 
                     NetworkStream.Flush();
@@ -137,9 +142,8 @@ namespace SinglePlayerOnline
                     }
                     else if (decodedMessage.StartsWith("[EVENT]"))
                     {
-                        // This return leaves the whole loop, so with notifications off the first
-                        // event message stops all further receiving.
-                        if (UserConfigs.disableNotifications) return;
+                        // With notifications off an event message is skipped and receiving goes on.
+                        if (UserConfigs.disableNotifications) continue;
                         Chat.Print(decodedMessage);
                     }
                     else

@@ -131,16 +131,15 @@ namespace SinglePlayerOnline
                     }
                 }
 
-                // Otherwise the player's faction was the target, so the message is worded as
-                // though it declared war on the attacker.
+                // Otherwise the player's faction was the target, so the message names the attacker
+                // as the side that declared war.
                 foreach (var hero in faction1.Heroes)
                 {
                     if (Hero.MainHero == hero)
                     {
                         Client.SendData(Client.ArgumentPrefix + 7 + Client.ArgumentSeparator +
-                                        Client.UserName + "'s faction; " + faction1.Name +
-                                        " Has declared war on " +
-                                        faction.Name);
+                                        faction.Name + " Has declared war on " +
+                                        Client.UserName + "'s faction; " + faction1.Name);
                     }
                 }
             });
