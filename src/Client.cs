@@ -107,7 +107,7 @@ namespace SinglePlayerOnline
         /// </summary>
         public static void DisconnectFromServer()
         {
-            SendData(ArgumentPrefix + 2);
+            SendData(ArgumentPrefix + 2).Wait();
             NetworkStream.Dispose();
         }
 
@@ -164,9 +164,9 @@ namespace SinglePlayerOnline
         /// The send runs on the thread pool, so messages sent quickly one after another may not
         /// reach the server in order.
         /// </summary>
-        public static void SendData(string message)
+        public static Task SendData(string message)
         {
-            Task.Run(() =>
+            return Task.Run(() =>
             {
                 if (!Connection.Connected)
                     return;

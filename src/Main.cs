@@ -17,6 +17,7 @@ namespace SinglePlayerOnline
         private static bool _isInitialized = false;
         private static TextInquiryData _chatInquiry;
         private static TextInquiryData _renameInquiry;
+        private static volatile bool _continueChatLoop;
 
         protected override void OnBeforeInitialModuleScreenSetAsRoot()
         {
@@ -101,17 +102,17 @@ namespace SinglePlayerOnline
             if (Input.IsKeyPressed(InputKey.F10) && Client.Connection.Connected)
             {
                 // Lets Enter send the typed text, which is copied into _chatInquiry.Text by the
-                // validator below.
+                // validator below, until the chat box is sent or cancelled.
+                _continueChatLoop = true;
                 Task.Run(() =>
                 {
-                    var continueLoop = true;
-                    while (continueLoop)
+                    while (_continueChatLoop)
                     {
                         if (Input.IsKeyPressed(InputKey.Enter))
                         {
                             if (_chatInquiry.Text.Length > 0)
                             {
-                                continueLoop = false;
+                                _continueChatLoop = false;
                                 Client.SendData(_chatInquiry.Text);
                                 InformationManager.HideInquiry();
                             }
@@ -121,8 +122,9 @@ namespace SinglePlayerOnline
 
                 _chatInquiry = new TextInquiryData("Send A Message", "", true, true, "Send", "Cancel", s =>
                 {
+                    _continueChatLoop = false;
                     Client.SendData(s);
-                }, () => { }, false,
+                }, () => _continueChatLoop = false, false,
                     s =>
                     {
                         // The validator runs as the player types, so Text always holds the latest

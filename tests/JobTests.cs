@@ -42,16 +42,22 @@ namespace SinglePlayerOnline.Tests
         }
 
         [Fact]
-        public void J2_F10ThenEnterSendsTheTypedText()
+        public void J2_F10ThenSendOrEnterSendsTheTypedTextOnce()
         {
-            Input.Pressed = "F10";
-            _game.Main.OnApplicationTick(0);
-            Input.Pressed = null;
-            InformationManager.Type("hello everyone");
-            Input.Pressed = "Enter";
-            Assert.Equal("hello everyone", _game.Receive());
-            Input.Pressed = null;
-            Assert.True(Session.Eventually(() => InformationManager.Inquiry == null));
+            foreach (var button in new[] {"Send", "Enter"})
+            {
+                Input.Pressed = "F10";
+                _game.Main.OnApplicationTick(0);
+                Input.Pressed = null;
+                InformationManager.Type("hello by " + button);
+                if (button == "Send")
+                    InformationManager.Click(true);
+                Input.Pressed = "Enter";
+                Assert.Equal("hello by " + button, _game.Receive());
+                Assert.Null(_game.Receive(1));
+                Input.Pressed = null;
+                Assert.Null(InformationManager.Inquiry);
+            }
         }
 
         [Fact]
