@@ -8,14 +8,8 @@ namespace TaleWorlds.Library
 {
     public struct Color
     {
-        public float Red, Green, Blue, Alpha;
-
         public Color(float red, float green, float blue, float alpha = 1f)
         {
-            Red = red;
-            Green = green;
-            Blue = blue;
-            Alpha = alpha;
         }
     }
 }
@@ -33,12 +27,10 @@ namespace TaleWorlds.Core
     public class InformationMessage
     {
         public readonly string Information;
-        public readonly Color Color;
 
         public InformationMessage(string information, Color color)
         {
             Information = information;
-            Color = color;
         }
     }
 
