@@ -42,18 +42,19 @@ namespace SinglePlayerOnline.Tests
         }
 
         [Fact]
-        public void J2_F10ThenSendOrEnterSendsTheTypedTextOnce()
+        public void J2_F10ThenSendOrEnterSendsTheTypedTextOnceAndCancelSendsNothing()
         {
-            foreach (var button in new[] {"Send", "Enter"})
+            foreach (var button in new[] {"Send", "Cancel", "Enter"})
             {
                 Input.Pressed = "F10";
                 _game.Main.OnApplicationTick(0);
                 Input.Pressed = null;
                 InformationManager.Type("hello by " + button);
-                if (button == "Send")
-                    InformationManager.Click(true);
+                if (button != "Enter")
+                    InformationManager.Click(button == "Send");
                 Input.Pressed = "Enter";
-                Assert.Equal("hello by " + button, _game.Receive());
+                if (button != "Cancel")
+                    Assert.Equal("hello by " + button, _game.Receive());
                 Assert.Null(_game.Receive(1));
                 Input.Pressed = null;
                 Assert.Null(InformationManager.Inquiry);
@@ -112,6 +113,14 @@ namespace SinglePlayerOnline.Tests
             _game.Send("|+| Money 250");
             Client.SendData("/acceptmoney");
             Assert.True(Session.Eventually(() => Hero.MainHero.Gold == gold + 250));
+
+            // A later offer replaces the pending one and is still open after the first's 15 s.
+            _game.Send("|+| Money 10");
+            System.Threading.Thread.Sleep(2000);
+            _game.Send("|+| Money 20");
+            System.Threading.Thread.Sleep(13000);
+            Client.SendData("/acceptmoney");
+            Assert.True(Session.Eventually(() => Hero.MainHero.Gold == gold + 270));
         }
 
         [Fact]

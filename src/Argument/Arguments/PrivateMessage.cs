@@ -9,6 +9,13 @@ namespace SinglePlayerOnline.Argument.Arguments
     {
         public static void Execute(string[] args)
         {
+            // Without a recipient there is nothing to send.
+            if (args.Length < 2)
+            {
+                Chat.Print("Please provide a proper input!");
+                return;
+            }
+
             var stringBuilder = new StringBuilder();
 
             // Words after the recipient are joined again with single spaces.

@@ -10,6 +10,13 @@ namespace SinglePlayerOnline.Argument.Arguments
     {
         public static void Execute(string[] arguments)
         {
+            // Without a recipient or amount there is nothing to send.
+            if (arguments.Length < 3)
+            {
+                Chat.Print("Please provide a proper input!");
+                return;
+            }
+
             // Do not change! Prefix must be ::8 and separator must be |+| -> ::8|+|{counter}|+|{username}|+|{goldamount}
 
             var text = "::8|+|2|+|" + arguments[1] + "|+|" + arguments[2];

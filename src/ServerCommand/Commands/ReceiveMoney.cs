@@ -13,6 +13,11 @@ namespace SinglePlayerOnline.ServerCommand.Commands
 
         private static bool continueLoop = true;
 
+        /// <summary>
+        /// Numbers the offers, so an earlier offer's loop and timer stop once a later one comes.
+        /// </summary>
+        private static volatile int offerNumber;
+
         public static void Execute(string[] args)
         {
             // Needs a third element that reads as a non-negative whole number; anything else is
@@ -22,14 +27,15 @@ namespace SinglePlayerOnline.ServerCommand.Commands
                 return;
             }
 
-            // Every new offer resets both flags, so a later offer replaces an earlier one that is
-            // still pending.
+            // Every new offer resets both flags and takes the next number, so a later offer
+            // replaces an earlier one that is still pending.
             AcceptedMoney = false;
             continueLoop = true;
+            var thisOffer = ++offerNumber;
 
             Task.Run(() =>
             {
-                while (continueLoop)
+                while (continueLoop && thisOffer == offerNumber)
                 {
                     if (!AcceptedMoney)
                     {
@@ -49,16 +55,17 @@ namespace SinglePlayerOnline.ServerCommand.Commands
             {
                 Priority = ThreadPriority.Lowest
             };
-            thread.Start();
+            thread.Start(thisOffer);
         }
 
         /// <summary>
-        /// After 15 seconds the wait stops, and an offer not yet accepted is dropped.
+        /// After 15 seconds the wait stops, and an offer not yet accepted is dropped; a later
+        /// offer keeps its own 15 seconds.
         /// </summary>
-        private static async void WaitForAccept()
+        private static async void WaitForAccept(object offer)
         {
             await Task.Delay(15000);
-            continueLoop = false;
+            if ((int) offer == offerNumber) continueLoop = false;
         }
     }
 }
