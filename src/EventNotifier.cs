@@ -15,7 +15,7 @@ namespace SinglePlayerOnline
         {
             // The config is read again on every event, so changing disableNotifications in the
             // file takes effect without a restart.
-            CampaignEvents.HeroesMarried.AddNonSerializedListener(this, (hero, hero1, arg3) =>
+            CampaignEvents.HeroesMarried.AddNonSerializedListener(this, (firstSpouse, secondSpouse, arg3) =>
             {
                 if (!Client.Connection.Connected)
                 {
@@ -33,21 +33,21 @@ namespace SinglePlayerOnline
 
                 // Only a marriage involving the player is sent, naming the other spouse, whichever
                 // side the player is on.
-                if (hero == Hero.MainHero)
+                if (firstSpouse == Hero.MainHero)
                 {
                     Client.SendData(Client.ArgumentPrefix + 7 + Client.ArgumentSeparator +
-                                    "Married with " + hero1.Name +
+                                    "Married with " + secondSpouse.Name +
                                     "! Don't forget to to send your best wishes to them.");
                 }
-                else if (hero1 == Hero.MainHero)
+                else if (secondSpouse == Hero.MainHero)
                 {
                     Client.SendData(Client.ArgumentPrefix + 7 + Client.ArgumentSeparator +
-                                    "Married with " + hero.Name +
+                                    "Married with " + firstSpouse.Name +
                                     "! Don't forget to to send your best wishes to them.");
                 }
             });
 
-            CampaignEvents.TournamentWon.AddNonSerializedListener(this, (o, town) =>
+            CampaignEvents.TournamentWon.AddNonSerializedListener(this, (winner, town) =>
             {
                 if (!Client.Connection.Connected)
                 {
@@ -64,7 +64,7 @@ namespace SinglePlayerOnline
                 }
 
                 // Only a tournament won by the player's own character is broadcast.
-                if (o.IsPlayerCharacter)
+                if (winner.IsPlayerCharacter)
                 {
                     Client.SendData(Client.ArgumentPrefix + 7 + Client.ArgumentSeparator +
                                     "Won the tournament at " +
@@ -97,7 +97,7 @@ namespace SinglePlayerOnline
 
             // The player's faction is checked as the declaring side first and the message is
             // worded from that side.
-            CampaignEvents.WarDeclared.AddNonSerializedListener(this, (faction, faction1) =>
+            CampaignEvents.WarDeclared.AddNonSerializedListener(this, (declaringFaction, targetFaction) =>
             {
                 if (!Client.Connection.Connected)
                 {
@@ -113,16 +113,16 @@ namespace SinglePlayerOnline
                     return;
                 }
 
-                foreach (var hero in faction.Heroes)
+                foreach (var hero in declaringFaction.Heroes)
                 {
                     if (Hero.MainHero == hero)
                     {
                         if (Hero.MainHero == hero)
                         {
                             Client.SendData(Client.ArgumentPrefix + 7 + Client.ArgumentSeparator +
-                                            Client.UserName + "'s faction; " + faction.Name +
+                                            Client.UserName + "'s faction; " + declaringFaction.Name +
                                             " Has declared war on " +
-                                            faction1.Name);
+                                            targetFaction.Name);
                         }
 
                         // Returning here keeps a second message from being sent when the player is
@@ -133,13 +133,13 @@ namespace SinglePlayerOnline
 
                 // Otherwise the player's faction was the target, so the message names the attacker
                 // as the side that declared war.
-                foreach (var hero in faction1.Heroes)
+                foreach (var hero in targetFaction.Heroes)
                 {
                     if (Hero.MainHero == hero)
                     {
                         Client.SendData(Client.ArgumentPrefix + 7 + Client.ArgumentSeparator +
-                                        faction.Name + " Has declared war on " +
-                                        Client.UserName + "'s faction; " + faction1.Name);
+                                        declaringFaction.Name + " Has declared war on " +
+                                        Client.UserName + "'s faction; " + targetFaction.Name);
                     }
                 }
             });

@@ -16,15 +16,15 @@ namespace SinglePlayerOnline.Argument.Arguments
         {
             var stringBuilder = new StringBuilder();
 
-            foreach (var str in nameArguments)
+            foreach (var word in nameArguments)
             {
-                if (str == "/rename")
+                if (word == "/rename")
                 {
                     continue;
                 }
 
                 // Words are joined without spaces, so "/rename Sir Bob" becomes "SirBob".
-                stringBuilder.Append(str);
+                stringBuilder.Append(word);
             }
 
             // The file is reloaded so other settings such as disableNotifications are kept.
