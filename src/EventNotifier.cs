@@ -117,13 +117,10 @@ namespace SinglePlayerOnline
                 {
                     if (Hero.MainHero == hero)
                     {
-                        if (Hero.MainHero == hero)
-                        {
-                            Client.SendData(Client.ArgumentPrefix + 7 + Client.ArgumentSeparator +
-                                            Client.UserName + "'s faction; " + declaringFaction.Name +
-                                            " Has declared war on " +
-                                            targetFaction.Name);
-                        }
+                        Client.SendData(Client.ArgumentPrefix + 7 + Client.ArgumentSeparator +
+                                        Client.UserName + "'s faction; " + declaringFaction.Name +
+                                        " Has declared war on " +
+                                        targetFaction.Name);
 
                         // Returning here keeps a second message from being sent when the player is
                         // in both factions.

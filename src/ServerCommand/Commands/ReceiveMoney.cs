@@ -46,7 +46,6 @@ namespace SinglePlayerOnline.ServerCommand.Commands
                     // only once.
                     continueLoop = false;
                     Hero.MainHero.ChangeHeroGold(moneyToAdd);
-                    continueLoop = false;
                     AcceptedMoney = false;
                 }
             });
