@@ -19,14 +19,14 @@ namespace SinglePlayerOnline.Tests
         }
 
         [Fact]
-        public void J1_StartReadsTheConfigAndConnects()
+        public void StartReadsTheConfigAndConnects()
         {
             Assert.Equal(new[] {"::5|+|1.0.5", "::0|+|Tester", "::1|+|Bannerlord"}, _game.Handshake);
             Assert.True(_game.Shows("Connected to server!"));
         }
 
         [Fact]
-        public void J1_FirstStartAsksForANameAndWritesTheConfig()
+        public void FirstStartAsksForANameAndWritesTheConfig()
         {
             var report = Session.InOwnDomain(() =>
             {
@@ -42,7 +42,7 @@ namespace SinglePlayerOnline.Tests
         }
 
         [Fact]
-        public void J2_F10ThenSendOrEnterSendsTheTypedTextOnceAndCancelSendsNothing()
+        public void F10ThenSendOrEnterSendsTheTypedTextOnceAndCancelSendsNothing()
         {
             foreach (var button in new[] {"Send", "Cancel", "Enter"})
             {
@@ -62,7 +62,7 @@ namespace SinglePlayerOnline.Tests
         }
 
         [Fact]
-        public void J3_ServerTextAndEventsAreShown()
+        public void ServerTextAndEventsAreShown()
         {
             _game.Send("Bob: hi there");
             _game.Send("[EVENT] Bob: Got wounded during a combat!");
@@ -71,7 +71,7 @@ namespace SinglePlayerOnline.Tests
         }
 
         [Fact]
-        public void J4_RenameChangesTheConfigAndTheServerName()
+        public void RenameChangesTheConfigAndTheServerName()
         {
             Client.SendData("/rename Sir Tester");
             Assert.Equal("::0|+|SirTester", _game.Receive());
@@ -82,7 +82,7 @@ namespace SinglePlayerOnline.Tests
         [Theory]
         [InlineData("/onlinecount", "::3", "Players online: 2")]
         [InlineData("/whoisonline", "::4", "Online: Tester, Bob")]
-        public void J5_J6_QueriesAskTheServerAndShowItsAnswer(string command, string request, string answer)
+        public void QueriesAskTheServerAndShowItsAnswer(string command, string request, string answer)
         {
             Client.SendData(command);
             Assert.Equal(request, _game.Receive());
@@ -91,14 +91,14 @@ namespace SinglePlayerOnline.Tests
         }
 
         [Fact]
-        public void J7_PrivateMessageNamesTheUser()
+        public void PrivateMessageNamesTheUser()
         {
             Client.SendData("/pm Bob see you at Pravend");
             Assert.Equal("::6|+|Bob|+|see you at Pravend", _game.Receive());
         }
 
         [Fact]
-        public void J8_SendMoneyTakesTheGoldAndSendsTheOffer()
+        public void SendMoneyTakesTheGoldAndSendsTheOffer()
         {
             var gold = Hero.MainHero.Gold;
             Client.SendData("/sendmoney Bob 100");
@@ -107,7 +107,7 @@ namespace SinglePlayerOnline.Tests
         }
 
         [Fact]
-        public void J9_AcceptedGoldIsAdded()
+        public void AcceptedGoldIsAdded()
         {
             var gold = Hero.MainHero.Gold;
             _game.Send("|+| Money 250");
@@ -124,7 +124,7 @@ namespace SinglePlayerOnline.Tests
         }
 
         [Fact]
-        public void J10_PlayerEventsAreSentAndOthersAreNot()
+        public void PlayerEventsAreSentAndOthersAreNot()
         {
             CampaignEvents.HeroesMarried.Invoke(new Hero("Carol"), Hero.MainHero, true);
             Assert.Equal("::7|+|Married with Carol! Don't forget to to send your best wishes to them.", _game.Receive());
@@ -140,7 +140,7 @@ namespace SinglePlayerOnline.Tests
         }
 
         [Fact]
-        public void J10_WarIsWordedFromTheSideThatDeclaredIt()
+        public void WarIsWordedFromTheSideThatDeclaredIt()
         {
             var home = new Clan {Name = "Home", Heroes = new[] {Hero.MainHero}};
             CampaignEvents.WarDeclared.Invoke(home, new Clan {Name = "Vlandia"});
@@ -150,7 +150,7 @@ namespace SinglePlayerOnline.Tests
         }
 
         [Fact]
-        public void J11_LeavingSendsTwoAndClosesTheConnection()
+        public void LeavingSendsTwoAndClosesTheConnection()
         {
             Assert.Equal("::2|", Session.InOwnDomain(() =>
             {
